@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public struct State {
+    public Vector2 offset;
+    public float time;
+}
