@@ -8,7 +8,7 @@ public class OverlapTrigger : Trigger {
 
     void FixedUpdate()
     {
-        active = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, layers.value, true) != null;
+        active = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, layers.value, true).Length > 0;
 
         // Also active if the chosen collider overlaps, whatever its layer.
         if(!active){

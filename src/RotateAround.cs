@@ -12,7 +12,7 @@ public class RotateAround : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Radius and starting angle come from the position at start, so the path goes through it.
-		Vector2 c = center - (Vector2) transform.position;
+		Vector2 c = (Vector2) transform.position - center;
 		radius = c.magnitude;
 		t = Mathf.Atan2(c.y, c.x);
 	}
