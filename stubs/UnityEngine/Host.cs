@@ -161,7 +161,7 @@ namespace UnityEngine
 				if (f.GetValue(c) != null) continue;
 				if (t == typeof(string)) f.SetValue(c, "");
 				else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-				else if ((t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+				else if (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
 					f.SetValue(c, System.Activator.CreateInstance(t));
 			}
 		}
