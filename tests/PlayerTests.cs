@@ -73,6 +73,33 @@ public class PlayerTests : Scenes
         Assert.True(hit.isPlaying && hit.volume > 1);
     }
 
+    class Feet : MonoBehaviour
+    {
+        public GroundHit hit;
+
+        void OnGround(GroundHit h) => hit = h;
+    }
+
+    [Fact]
+    public void CharacterIsCarriedByMovingGroundAndTellsIt()
+    {
+        Mover lift = null;
+        Play(() =>
+        {
+            Level.Build();
+            lift = Level.Block("Lift", new Vector2(0, 2), new Vector2(3, 0.5f)).AddComponent<Mover>();
+            lift.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+            lift.gameObject.AddComponent<Feet>();
+            lift.states = new[] { new State { offset = new Vector2(4, 0), time = 2 }, new State { offset = new Vector2(-4, 0), time = 2 } };
+        });
+        Game.player.teleport(new Vector2(0, 3.5f));
+        Host.Frames(10);
+        Assert.Same(Character, lift.GetComponent<Feet>().hit.c);
+        float x = Game.player.transform.position.x;
+        Host.Frames(50);
+        Assert.Equal(x + 2, Game.player.transform.position.x, 1);
+    }
+
     [Fact]
     public void HardLandingKillsAndReloadsAtCheckpoint()
     {
