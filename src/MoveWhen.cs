@@ -46,8 +46,8 @@ public class MoveWhen : MonoBehaviour {
 
         Vector2 delta = states[index].pos - r.position;
 
-        // Speed is the smaller of speed and the distance times fixedDeltaTime, so the body slows
-        // as it nears pos.
-        r.velocity = delta.normalized * Mathf.Min(delta.magnitude * Time.fixedDeltaTime, states[index].speed);
+        // Speed is the smaller of speed and the speed that reaches pos in one step, so the body
+        // stops on pos instead of passing it.
+        r.velocity = delta.normalized * Mathf.Min(delta.magnitude / Time.fixedDeltaTime, states[index].speed);
 	}
 }

@@ -8,17 +8,19 @@ public class OverlapTrigger : Trigger {
 
     void FixedUpdate()
     {
-        active = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, layers.value, true).Length > 0;
+        bool overlap = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, layers.value, true).Length > 0;
 
         // Also active if the chosen collider overlaps, whatever its layer.
-        if(!active){
+        if(!overlap){
             Collider2D[] colls = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, -1, true);
 
             foreach(Collider2D c in colls){
                 if(c == coll){
-                    active = true;
+                    overlap = true;
                 }  
             }
         }
+
+        active = overlap;
     }
 }

@@ -242,7 +242,7 @@ namespace UnityEngine
 						hitPiece = b;
 					}
 				}
-				if (best > distance) continue;
+				if (float.IsInfinity(best) || best > distance) continue;
 				Vector2 centroid = a.center + d * best;
 				hits.Add(new RaycastHit2D {
 					collider = c, distance = best, normal = normal, centroid = centroid,
