@@ -299,7 +299,6 @@ namespace UnityEngine
 		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => down.Contains(name);
-		public static bool GetKey(KeyCode key) => GetButton("key:" + key);
 		public static bool GetKeyDown(KeyCode key) => GetButtonDown("key:" + key);
 		public static bool anyKey => held.Count > 0 || axes.Values.Any(v => v != 0);
 

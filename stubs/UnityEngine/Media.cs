@@ -108,9 +108,7 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public int width, height;
-
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		public RenderTexture(int width, int height, int depth) { }
 	}
 
 	public class Material : Object
@@ -163,7 +161,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		private Material _material;
-		public bool enabled = true;
 
 		public Material material { get => _material ??= new Material(Shader.Find("Sprites/Default")); set => _material = value; }
 	}

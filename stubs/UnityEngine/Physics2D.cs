@@ -39,8 +39,7 @@ namespace UnityEngine
 
 	public class HingeJoint2D : Behaviour
 	{
-		public Vector2 anchor, connectedAnchor;
-		public Rigidbody2D connectedBody;
+		public Vector2 connectedAnchor;
 	}
 
 	// A convex piece of a shape: the hull of its points, grown by a radius.
