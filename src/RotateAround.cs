@@ -11,7 +11,7 @@ public class RotateAround : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		// Radius and starting angle come from the position at start, so the path goes through it.
+		// Radius and starting angle come from the position at start, so the body starts where it stands.
 		Vector2 c = (Vector2) transform.position - center;
 		radius = c.magnitude;
 		t = Mathf.Atan2(c.y, c.x);
