@@ -58,11 +58,9 @@ namespace UnityEngine
 			}
 			SendAll("LateUpdate");
 			GL.lines.Clear();
-			foreach (Behaviour b in Running(true))
-				if (b.live && b.GetComponent<Renderer>() != null) Send(b, "OnWillRenderObject");
+			SendAll("OnWillRenderObject", b => b.GetComponent<Renderer>() != null);
 			SendAll("OnRenderObject");
-			foreach (Behaviour b in Running(true))
-				if (b.live && b.GetComponent<Camera>() != null) Send(b, "OnRenderImage", screen, target);
+			SendAll("OnRenderImage", b => b.GetComponent<Camera>() != null, screen, target);
 			foreach (AudioSource a in Live().SelectMany(g => g.components).OfType<AudioSource>().ToArray())
 				a.Advance(Time.unscaledDeltaTime);
 			foreach (var d in doomed.Where(d => d.time <= Time.now + 1e-5).ToArray()) {
@@ -93,9 +91,7 @@ namespace UnityEngine
 		{
 			int index = pendingLoad;
 			pendingLoad = -1;
-			GameObject[] old = objects.ToArray();
-			foreach (GameObject g in old) g.destroyed = true;
-			foreach (GameObject g in old) Forget(g);
+			Forget(objects.ToArray());
 			objects.Clear();
 			invokes.Clear();
 			doomed.Clear();
@@ -116,10 +112,10 @@ namespace UnityEngine
 		private static Behaviour[] Running(bool started) =>
 			Live().SelectMany(g => g.components).OfType<Behaviour>().Where(b => b.live && (b.started || !started)).ToArray();
 
-		private static void SendAll(string method)
+		private static void SendAll(string method, Func<Behaviour, bool> only = null, params object[] args)
 		{
 			foreach (Behaviour b in Running(true))
-				if (b.live) Send(b, method);
+				if (b.live && (only == null || only(b))) Send(b, method, args);
 		}
 
 		internal static void Wake(Behaviour b)
@@ -177,8 +173,7 @@ namespace UnityEngine
 			if (o is GameObject g) {
 				GameObject[] tree = g.Tree().ToArray();
 				g.transform.parent?.children.Remove(g.transform);
-				foreach (GameObject x in tree) x.destroyed = true;
-				foreach (GameObject x in tree) Forget(x);
+				Forget(tree);
 				objects.RemoveAll(x => x.destroyed);
 			} else if (o is Component c) {
 				if (c is Behaviour b) {
@@ -192,12 +187,15 @@ namespace UnityEngine
 			}
 		}
 
-		private static void Forget(GameObject g)
+		// Objects on their way out: marked first, so that what their OnDisable does wakes none of them.
+		private static void Forget(GameObject[] gone)
 		{
-			foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray()) b.Live(false);
-			foreach (Behaviour b in g.components.OfType<Behaviour>().ToArray())
+			foreach (GameObject g in gone) g.destroyed = true;
+			Component[] all = gone.SelectMany(g => g.components).ToArray();
+			foreach (Behaviour b in all.OfType<Behaviour>()) b.Live(false);
+			foreach (Behaviour b in all.OfType<Behaviour>())
 				if (b.awoken) Send(b, "OnDestroy");
-			foreach (Component c in g.components) c.destroyed = true;
+			foreach (Component c in all) c.destroyed = true;
 		}
 
 		internal static Object Instantiate(Object o)

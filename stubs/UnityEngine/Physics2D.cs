@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode2D { Force, Impulse }
+	public enum ForceMode2D { Force }
 
 	public class PhysicsMaterial2D : Object
 	{
@@ -160,11 +160,7 @@ namespace UnityEngine
 
 		public void MovePosition(Vector2 p) => moveTo = p;
 
-		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
-		{
-			if (mode == ForceMode2D.Force) force += f;
-			else velocity += f / mass;
-		}
+		public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) => force += f;
 
 		public void AddForceAtPosition(Vector2 f, Vector2 position, ForceMode2D mode = ForceMode2D.Force) => AddForce(f, mode);
 
@@ -253,8 +249,8 @@ namespace UnityEngine
 		}
 
 		private static Collider2D[] Overlap(Piece a, int mask) =>
-			Colliders(mask).Where(c => Geometry.Overlap(new[] { a }, c.Pieces()))
-				.OrderBy(c => c.Pieces().Min(p => (Geometry.ClosestOnPiece(p, a.center) - a.center).sqrMagnitude)).ToArray();
+			Colliders(mask).Select(c => (c, pieces: c.Pieces())).Where(x => Geometry.Overlap(new[] { a }, x.pieces))
+				.OrderBy(x => x.pieces.Min(p => (Geometry.ClosestOnPiece(p, a.center) - a.center).sqrMagnitude)).Select(x => x.c).ToArray();
 
 		private static Piece Box(Vector2 center, Vector2 size)
 		{
