@@ -34,7 +34,7 @@ public static class Level
         return g;
     }
 
-    static Place Place(string name, float x, float order)
+    public static Place Place(string name, float x, float order)
     {
         GameObject g = Block(name, new Vector2(x, 1), new Vector2(2, 2));
         g.GetComponent<BoxCollider2D>().isTrigger = true;

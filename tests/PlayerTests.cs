@@ -13,15 +13,6 @@ public class PlayerTests : Scenes
         Host.Frames(frames);
     }
 
-    static Place AddPlace(float x, float order)
-    {
-        Place p = Add<Place>("Place " + order, new Vector2(x, 1));
-        p.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-        p.order = order;
-        p.start = p.gameObject;
-        return p;
-    }
-
     [Fact]
     public void StartPutsPlayerHelperAndCameraAtTheSavedPlace()
     {
@@ -198,7 +189,7 @@ public class PlayerTests : Scenes
             places[0].order = 5;
             places[1].transform.position = new Vector2(40, 1);
             places[1].order = 7;
-            AddPlace(-20, 2);
+            Level.Place("Place 3", -20, 2);
         }, 2);
         Assert.Equal(-20, Game.player.transform.position.x, 1);
         PlayerPrefs.SetFloat("StartPlace", 5);
