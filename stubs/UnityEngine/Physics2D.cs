@@ -91,8 +91,8 @@ namespace UnityEngine
 
 		internal override Piece[] Pieces()
 		{
-			Vector2 c = Center(offset), s = transform.lossyScale, h = new Vector2(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)) * 0.5f;
-			return new[] { new Piece(0, c - h, new Vector2(c.x + h.x, c.y - h.y), c + h, new Vector2(c.x - h.x, c.y + h.y)) };
+			Vector2 s = transform.lossyScale;
+			return new[] { Physics2D.Box(Center(offset), new Vector2(size.x * s.x, size.y * s.y)) };
 		}
 	}
 
@@ -252,7 +252,7 @@ namespace UnityEngine
 			Colliders(mask).Select(c => (c, pieces: c.Pieces())).Where(x => Geometry.Overlap(new[] { a }, x.pieces))
 				.OrderBy(x => x.pieces.Min(p => (Geometry.ClosestOnPiece(p, a.center) - a.center).sqrMagnitude)).Select(x => x.c).ToArray();
 
-		private static Piece Box(Vector2 center, Vector2 size)
+		internal static Piece Box(Vector2 center, Vector2 size)
 		{
 			Vector2 h = new Vector2(Math.Abs(size.x), Math.Abs(size.y)) * 0.5f;
 			return new Piece(0, center - h, new Vector2(center.x + h.x, center.y - h.y), center + h, new Vector2(center.x - h.x, center.y + h.y));
