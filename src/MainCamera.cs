@@ -101,33 +101,33 @@ public class MainCamera : MonoBehaviour {
 		Vector2 o = (Vector2) transform.position;
 		Bounds b = new Bounds(transform.position, Vector3.zero);
 
-		// Box casts in four directions find the nearest limit colliders; a missing hit leaves that
-		// side unbounded.
+		// Box casts in four directions find the nearest limit colliders; a missing hit puts that
+		// side at a finite far point, so that it does not clamp and the other sides still do.
 		RaycastHit2D hit = Physics2D.BoxCast(o, f, 0, Vector2.up, Mathf.Infinity, limitsLayers.value);
 
 		if(hit.collider == null)
-			b.Encapsulate(Vector2.up * Mathf.Infinity);
+			b.Encapsulate(o + Vector2.up * 100000);
 		else
 			b.Encapsulate(hit.point - Vector2.up * 0.01f);
 
 		hit = Physics2D.BoxCast(o, f, 0, Vector2.left, Mathf.Infinity, limitsLayers.value);
 
 		if(hit.collider == null)
-			b.Encapsulate(Vector2.left * Mathf.Infinity);
+			b.Encapsulate(o + Vector2.left * 100000);
 		else
 			b.Encapsulate(hit.point - Vector2.left * 0.01f);
 
 		hit = Physics2D.BoxCast(o, f, 0, Vector2.right, Mathf.Infinity, limitsLayers.value);
 
 		if(hit.collider == null)
-			b.Encapsulate(Vector2.right * Mathf.Infinity);
+			b.Encapsulate(o + Vector2.right * 100000);
 		else
 			b.Encapsulate(hit.point - Vector2.right * 0.01f);
 
 		hit = Physics2D.BoxCast(o, f, 0, Vector2.down, Mathf.Infinity, limitsLayers.value);
 
 		if(hit.collider == null)
-			b.Encapsulate(Vector2.down * Mathf.Infinity);
+			b.Encapsulate(o + Vector2.down * 100000);
 		else
 			b.Encapsulate(hit.point - Vector2.down * 0.01f);
 

@@ -235,12 +235,16 @@ public class WorldTests : Scenes
         }
         Near(30, lens.fieldOfView, 0.5f);
         cam.limitsLayers = 1 << 12;
-        foreach (Vector2 at in new[] { Vector2.right * 118, Vector2.left * 140, Vector2.up * 160, Vector2.down * 160 })
+        foreach (Vector2 at in new[] { Vector2.right * 118, Vector2.left * 105 }) // open above and below
         {
             Level.Block("Limit", at, Vector2.one * 200).layer = 12;
         }
         Host.Frames(100);
         Near(7.74f, cam.transform.position.x); // 18 less half the view
+        Near(player.position.y + 1, cam.transform.position.y);
+        player.position = new Vector3(0, 1, 0);
+        Host.Frames(100);
+        Near(5.26f, cam.transform.position.x); // -5 and half the view
     }
 
     void Sounds()
