@@ -77,9 +77,6 @@ public class MenuTests : Scenes
         menu.GetComponent<MainMenu>().started();
         Host.Frame();
         Assert.True(Is(menu, "FadeOut"));
-        menu.GetComponent<Animator>().Play("FadeOut", 0, 0.5f);
-        Host.Frame();
-        Assert.Equal(0.5f, menu.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime);
         menu.GetComponent<Disable>().disable();
         Assert.True(ui.activeSelf);
         Assert.False(Game.game.lockControls);

@@ -48,20 +48,24 @@ public class PlayerTests : Scenes
         Assert.Equal(0.6f, anim.GetFloat("Speed"), 2);
         Hold(1, 25);
         Assert.Equal(2.6f, Game.player.transform.position.y, 1);
-        int sounds = Object.FindObjectsOfType<SoundAutoDestroy>().Length;
+        GroundType stone = GameObject.Find("Stone").GetComponent<GroundType>();
+        AudioSource Playing(AudioSource a) => System.Array.Find(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip == a.clip);
+        Assert.Null(Playing(stone.stepAudio));
         Character.PlayStepSound();
-        Assert.Equal(sounds + 1, Object.FindObjectsOfType<SoundAutoDestroy>().Length);
+        Assert.NotNull(Playing(stone.stepAudio));
         Hold(1, 40);
         Assert.Equal(12.6f, Game.player.transform.position.x, 1);
         Assert.Equal(0, Character.getSpeed().x);
-        Assert.True(Character.sprite.transform.localScale.x > 0);
+        Hold(-1, 5);
+        Assert.True(Character.sprite.transform.localScale.x < 0);
         Hold(0, 1, "Jump");
         Hold(0, 5);
         Assert.False(Character.isOnGround());
         Assert.Equal(1, anim.GetInteger("Jump"));
-        for (int i = 0; i < 100 && !Character.isOnGround(); i++) Host.Frame();
-        AudioSource hit = Object.FindObjectsOfType<AudioSource>()[^1];
-        Assert.True(hit.isPlaying && hit.volume > 1);
+        Character.groundHitSoundFactor = 0.05f;
+        Vector2 landing = Vector2.zero;
+        for (int i = 0; i < 100 && !Character.isOnGround(); i++, Host.Frame()) landing = Character.getSpeed();
+        Assert.Equal(landing.magnitude * 0.05f, Playing(stone.hitAudio).volume, 3);
     }
 
     class Feet : MonoBehaviour

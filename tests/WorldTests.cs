@@ -136,9 +136,16 @@ public class WorldTests : Scenes
         Near(new Vector2(1.414f, 6.414f), At("Round"));
         Near(0.32f, At("When").x, 0.01f);
         Near(-0.96f, At("Inverse").x);
-        Host.Frames(75);
+        float past = 0, back = 9;
+        for (int i = 0; i < 75; i++)
+        {
+            float x = At("Belt").x;
+            Host.Frame();
+            if (At("Belt").x < x) (past, back) = (x, At("Belt").x);
+        }
         Near(Vector2.right, At("Mover"));
-        Assert.InRange(At("Belt").x, 0, 3.1f);
+        Assert.True(past > 3, "the belt did not pass its end");
+        Near(0.1f, back); // the start line, and one step on
         Assert.True(GL.lines.Count == 2 && GL.lines[0].to == Vector3.right * 2 && GL.lines[1].to == Vector3.zero);
     }
 
@@ -186,10 +193,14 @@ public class WorldTests : Scenes
     [Fact]
     public void HelperTrailsAlertsAndQuiets()
     {
-        Play(Level.Build, 60);
+        Play(Level.Build);
         Helper helper = Game.player.helper;
+        helper.normalColor = new Color(0, 1, 0);
+        SpriteRenderer sprite = helper.sprite.GetComponent<SpriteRenderer>();
+        Host.Frames(59);
         Transform player = Game.player.transform, at = helper.transform;
         Near(player.position + new Vector3(1, 1.5f), at.position, 0.1f);
+        Assert.Equal(helper.normalColor, sprite.color);
         Assert.NotEqual(0, helper.sprite.transform.localPosition.y);
         Input.SetAxis("Horizontal", -1);
         Host.Frames(10);
@@ -203,6 +214,8 @@ public class WorldTests : Scenes
         Host.Frames(90);
         Assert.False(helper.alertSound.isPlaying);
         Near(player.position + Vector3.right * 2, at.position, 0.1f);
+        Near(0.73f, sprite.color.r, 0.01f); // 2.7 of the 10 units from alertColor toward normalColor
+        Near(0.416f, sprite.color.g, 0.01f);
         Assert.Equal(30, helper.GetComponentInChildren<ParticleSystem>().emission.rate.constant);
         Host.Frames(100);
         Near(idle, at.position, 0.1f);

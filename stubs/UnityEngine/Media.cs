@@ -15,11 +15,14 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1;
 		public float pitch = 1;
 		public bool loop;
 		public float time;
 		private float delay;
+		private float level = 1;
+
+		// Kept to 0..1, as Unity keeps it.
+		public float volume { get => level; set => level = Mathf.Clamp01(value); }
 
 		public bool isPlaying { get; private set; }
 
