@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
@@ -34,6 +35,11 @@ public static class Level
         return g;
     }
 
+    static void MenuButton(string name, GameObject menu, UnityAction click)
+    {
+        Child(name, menu).AddComponent<Button>().onClick.AddListener(click);
+    }
+
     public static Place Place(string name, float x, float order)
     {
         GameObject g = Block(name, new Vector2(x, 1), new Vector2(2, 2));
@@ -44,7 +50,7 @@ public static class Level
         return p;
     }
 
-    /// <summary>Builds the scene: game, camera, player with its helper, ground, two places and the pause menu.</summary>
+    /// <summary>Builds the scene: game, camera, player with its helper, ground, two places and the pause menu with its buttons.</summary>
     public static void Build()
     {
         Game game = new GameObject("Game").AddComponent<Game>();
@@ -106,8 +112,11 @@ public static class Level
         GameObject pause = new GameObject("Pause Menu");
         pause.AddComponent<PauseMenu>().mixer = new AudioMixer();
         pause.AddComponent<SelectMenu>();
-        Child("Resume", pause).AddComponent<Button>();
-        Child("Exit", pause).AddComponent<Button>();
+        MenuButton("Resume", pause, () => pause.SetActive(false));
+        MenuButton("Restart", pause, game.reset);
+        MenuButton("Next place", pause, game.nextPlace);
+        MenuButton("Previous place", pause, game.prevPlace);
+        MenuButton("Exit", pause, game.exit);
         pause.SetActive(false);
         game.pauseMenu = pause;
     }

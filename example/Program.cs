@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class Program
 {
-    static readonly string[] Buttons = { "Jump", "Active", "Power", "Cancel" };
+    static readonly string[] Buttons = { "Jump", "Active", "Power", "Cancel", "Submit" };
 
     public static void Main()
     {
@@ -22,7 +22,7 @@ public static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || !int.TryParse(words[0], out int frames))
             {
-                Console.WriteLine("? a line is: frames [Horizontal=-1..1] [Jump] [Active] [Power] [Cancel] [Up] [Down]");
+                Console.WriteLine("? a line is: frames [Horizontal=-1..1] [Jump] [Active] [Power] [Cancel] [Submit] [Up] [Down]");
                 continue;
             }
             Input.SetAxis("Horizontal", 0);

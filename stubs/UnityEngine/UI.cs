@@ -39,6 +39,13 @@ namespace UnityEngine.EventSystems
 		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
 		private void OnEnable() => current = this;
+
+		// The input module's part: Submit presses the selected button. Update runs also while time is stopped.
+		private void Update()
+		{
+			if (Input.GetButtonDown("Submit") && currentSelectedGameObject != null)
+				currentSelectedGameObject.GetComponent<UI.Button>()?.onClick.Invoke();
+		}
 	}
 }
 
@@ -49,5 +56,8 @@ namespace UnityEngine.UI
 		public void Select() => EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject);
 	}
 
-	public class Button : Selectable { }
+	public class Button : Selectable
+	{
+		public Events.UnityEvent onClick = new Events.UnityEvent();
+	}
 }
