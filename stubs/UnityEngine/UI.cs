@@ -41,10 +41,20 @@ namespace UnityEngine.EventSystems
 		private void OnEnable() => current = this;
 
 		// The input module's part: Submit presses the selected button. Update runs also while time is stopped.
+		// As in Unity, an exception from the button's handler is logged and the frame goes on.
 		private void Update()
 		{
 			if (Input.GetButtonDown("Submit") && currentSelectedGameObject != null)
-				currentSelectedGameObject.GetComponent<UI.Button>()?.onClick.Invoke();
+			{
+				try
+				{
+					currentSelectedGameObject.GetComponent<UI.Button>()?.onClick.Invoke();
+				}
+				catch (System.Exception e)
+				{
+					System.Console.Error.WriteLine(e);
+				}
+			}
 		}
 	}
 }
