@@ -125,6 +125,7 @@ public class Character : MonoBehaviour {
 			speed = speed.x * Vector2.right + jumpSpeed * Vector2.up;
 			jumps--;
 			jumped = true;
+			startJump = false;
 		}
 
 		// Input is added under the speed cap, or over it only when it slows the character.
@@ -158,6 +159,14 @@ public class Character : MonoBehaviour {
 		// out of two.
 		if(jumps == maxJumps)
 			jumps--;
+
+		// A press in the air spends one of the jumps left.
+		if(jumps > 0 && startJump) {
+			speed = speed.x * Vector2.right + jumpSpeed * Vector2.up;
+			jumps--;
+			jumped = true;
+			startJump = false;
+		}
 
 		if(speed.y < -maxFallSpeed)
 			speed = speed.x * Vector2.right - maxFallSpeed * Vector2.up;

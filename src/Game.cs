@@ -232,12 +232,15 @@ public class Game : MonoBehaviour {
 		int n = -1;
 		for (int i = 0; i < Places.Length; i++) {
 			// Picks the place with the smallest order above the saved one; with none left n stays
-			// -1 and the indexing below fails.
+			// -1 and nothing changes.
 			if (Places[i].order > startPlace) {
 				if (n == -1 || Places[i].order < Places[n].order) {
 					n = i;
 				}
 			}
+		}
+		if (n == -1) {
+			return;
 		}
 		PlayerPrefs.SetFloat("StartPlace", Places[n].order);
 		reset();
@@ -249,12 +252,15 @@ public class Game : MonoBehaviour {
 		int p = -1;
 		for (int i = 0; i < Places.Length; i++) {
 			// Mirror of nextPlace: the largest order below the saved one; on the first place p
-			// stays -1.
+			// stays -1 and nothing changes.
 			if (Places[i].order < startPlace) {
 				if (p == -1 || Places[i].order > Places[p].order) {
 					p = i;
 				}
 			}
+		}
+		if (p == -1) {
+			return;
 		}
 		PlayerPrefs.SetFloat("StartPlace", Places[p].order);
 		reset();

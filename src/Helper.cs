@@ -221,7 +221,7 @@ public class Helper : MonoBehaviour
                         }
                     }
 
-                    if (rayColl < nearDistance)
+                    if (rayColl - maxRayDis - maxRayDis < nearDistance)
                     {
                         nearColl = i;
                         nearDistance = rayColl - maxRayDis - maxRayDis;

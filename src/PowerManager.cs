@@ -52,7 +52,7 @@ public class PowerManager : MonoBehaviour {
         
         // Turning power on needs more than 0.15 charge and powerButtonDelay seconds since the last
         // start; turning it off does not wait for the delay.
-        if(Input.GetButtonDown("Power") && power > 0.15f) 
+        if(Input.GetButtonDown("Power") && (usingPower || power > 0.15f)) 
         {   
             // Unscaled time keeps the delay independent of timeScale changes.
             if (usingPower || Time.unscaledTime > powerButtonTime + powerButtonDelay)

@@ -66,6 +66,14 @@ public class PlayerTests : Scenes
         Vector2 landing = Vector2.zero;
         for (int i = 0; i < 100 && !Character.isOnGround(); i++, Host.Frame()) landing = Character.getSpeed();
         Assert.Equal(landing.magnitude * 0.05f, Playing(stone.hitAudio).volume, 3);
+        Hold(0, 1, "Jump");
+        Hold(0, 5);
+        Hold(0, 1, "Jump");
+        Hold(0, 1);
+        Assert.Equal(Character.jumpSpeed, Character.getSpeed().y, 3);
+        Hold(0, 1, "Jump");
+        Hold(0, 1);
+        Assert.True(Character.getSpeed().y < Character.jumpSpeed);
     }
 
     class Feet : MonoBehaviour
