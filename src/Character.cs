@@ -62,7 +62,7 @@ public class Character : MonoBehaviour {
 		// Collects every layer this object's layer collides with, for ground and wall casts.
 		for(int i = 0; i < 32; i++)
 			if(!Physics2D.GetIgnoreLayerCollision(i, gameObject.layer))
-				allLayers |= 1 << (i & 0x1f);
+				allLayers |= 1 << i;
 
 		Collider2D c = GetComponent<Collider2D>();
 

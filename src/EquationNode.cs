@@ -14,14 +14,14 @@ public class EquationNode {
         EquationOr or = new EquationOr();
 
         // For example, "A.-B+C" means (A and not B) or C.
-        string[] ors = s.Split(new char[]{'+'});
+        string[] ors = s.Split('+');
         string[] ands;
 
         for(int i = 0; i < ors.Length; i++){
             EquationAnd and = new EquationAnd();
             or.childs.Add(and);
 
-            ands = ors[i].Split(new char[]{'.'});
+            ands = ors[i].Split('.');
 
             for(int j = 0; j < ands.Length; j++){
               

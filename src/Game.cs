@@ -319,7 +319,7 @@ public class Game : MonoBehaviour {
 		// physics settings.
 		for (int i = 0; i < 32; i++) {
 			if (!Physics2D.GetIgnoreLayerCollision(i, o.layer)) {
-				m |= 1 << (i & 0x1F);
+				m |= 1 << i;
 			}
 		}
 		return m;

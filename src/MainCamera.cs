@@ -68,7 +68,7 @@ public class MainCamera : MonoBehaviour {
 				float ang1 = Vector3.Angle(Vector3.forward, new Vector3(p.transform.position.x - transform.position.x, 0, p.transform.position.z - transform.position.z)) * 2;
 				float ang2 = Vector3.Angle(Vector3.forward, new Vector3(secFollow.transform.position.x - transform.position.x, 0, secFollow.transform.position.z - transform.position.z)) * 2;
 
-				sizeSpeed = (Mathf.Max(new float[] { ang1, ang2, startSize }) - c.fieldOfView) / zoomSmooth / Time.fixedDeltaTime;
+				sizeSpeed = (Mathf.Max(ang1, ang2, startSize) - c.fieldOfView) / zoomSmooth / Time.fixedDeltaTime;
 			} else if(toZoom != 0)
 				sizeSpeed = (toZoom - c.fieldOfView) / zoomSmooth / Time.fixedDeltaTime;
 			else
@@ -98,7 +98,7 @@ public class MainCamera : MonoBehaviour {
 		float w = Mathf.Abs(cam.ViewportToWorldPoint(Vector3.forward * -transform.position.z).x - cam.ViewportToWorldPoint(Vector3.right + Vector3.forward * -transform.position.z).x);
 		float h = Mathf.Abs(cam.ViewportToWorldPoint(Vector3.forward * -transform.position.z).y - cam.ViewportToWorldPoint(Vector3.up + Vector3.forward * -transform.position.z).y);
 		Vector2 f = new Vector2(Mathf.Abs(w) * 0.5f, Mathf.Abs(h) * 0.5f);
-		Vector2 o = (Vector2) transform.position;
+		Vector2 o = transform.position;
 		Bounds b = new Bounds(transform.position, Vector3.zero);
 
 		// Box casts in four directions find the nearest limit colliders; a missing hit puts that

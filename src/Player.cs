@@ -114,8 +114,8 @@ public class Player : Entity
 
             // The two hit points must lie on a near-vertical line (within boxAngle) so the box
             // face is flat and upright.
-            bool lwk = lw && lk != false && (Vector2.Angle(Vector2.up, left1.point - left2.point) < boxAngle || Vector2.Angle(Vector2.down, left1.point - left2.point) < boxAngle);
-            bool rwk = rw && rk != false && (Vector2.Angle(Vector2.up, right1.point - right2.point) < boxAngle || Vector2.Angle(Vector2.down, right1.point - right2.point) < boxAngle);
+            bool lwk = lw && lk && (Vector2.Angle(Vector2.up, left1.point - left2.point) < boxAngle || Vector2.Angle(Vector2.down, left1.point - left2.point) < boxAngle);
+            bool rwk = rw && rk && (Vector2.Angle(Vector2.up, right1.point - right2.point) < boxAngle || Vector2.Angle(Vector2.down, right1.point - right2.point) < boxAngle);
 
             // The box behind the player is grabbed first, and its x offset is stored so the pull
             // keeps that gap.
