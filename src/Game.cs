@@ -211,8 +211,8 @@ public class Game : MonoBehaviour {
 
 	public static GameObject overType(GameObject origin, Vector2 offset, Vector2 border, System.Type type) {
 		// Triggers are included here, unlike the default of the other helpers.
-		Collider2D[] array = overlapAll(origin, offset, border, Physics2D.DefaultRaycastLayers, false);
-		foreach (Collider2D c in array) {
+		Collider2D[] colls = overlapAll(origin, offset, border, Physics2D.DefaultRaycastLayers, false);
+		foreach (Collider2D c in colls) {
 			if (c.GetComponentInParent(type) != null) {
 				return c.gameObject;
 			}
