@@ -207,7 +207,7 @@ public class Helper : MonoBehaviour
             {
                 Vector2 dir = (colls[i].transform.position - player.transform.position).normalized;
 
-                RaycastHit2D[] rays = Physics2D.RaycastAll(center - dir * maxRayDis, dir, distanceToAlert + maxRayDis + maxRayDis, -1);
+                RaycastHit2D[] rays = Physics2D.RaycastAll(center - dir * maxRayDis, dir, distanceToAlert + maxRayDis + maxRayDis, Physics2D.AllLayers);
 
                 float rayColl = Mathf.Infinity;
 

@@ -12,7 +12,7 @@ public class OverlapTrigger : Trigger {
 
         // Also active if the chosen collider overlaps, whatever its layer.
         if(!overlap){
-            Collider2D[] colls = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, -1, true);
+            Collider2D[] colls = Game.overlapAll(gameObject, Vector2.zero, Vector2.zero, Physics2D.AllLayers, true);
 
             foreach(Collider2D c in colls){
                 if(c == coll){

@@ -12,7 +12,7 @@ public class PowerBlock : PowerActivator {
         if (activate)
         { 
             Collider2D coll = GetComponent<Collider2D>();
-            Collider2D[] colls = Physics2D.OverlapAreaAll(coll.bounds.min, coll.bounds.max, -1);
+            Collider2D[] colls = Physics2D.OverlapAreaAll(coll.bounds.min, coll.bounds.max, Physics2D.AllLayers);
 
             foreach (Collider2D c in colls)
             {

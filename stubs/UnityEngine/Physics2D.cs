@@ -172,6 +172,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
+		public const int AllLayers = -1;
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 		public static bool queriesHitTriggers = true;
